@@ -100,10 +100,10 @@ namespace HelloWorld
 		public HelloWorld()
 		{
 			PluginName = "HelloWorld";
-			PluginPath = "plugins\\" + PluginName + "\\";
-			PluginPathSkins = PluginPath + "Skins\\";
-			PluginPathLanguages = PluginPath + "Languages\\";
-			PluginPathIcons = PluginPath + "Icons\\";
+			PluginPath = "plugins/" + PluginName + "/";
+			PluginPathSkins = PluginPath + "Skins/";
+			PluginPathLanguages = PluginPath + "Languages/";
+			PluginPathIcons = PluginPath + "Icons/";
 			ConfigurationFile = "config.xml";
 			ConfigSection = "/APPCONFIG/";
 			LanguageSection = "/APPLANG/HELLOWORLD/";
@@ -111,8 +111,8 @@ namespace HelloWorld
 			ImageFolderIndex = 0;
 			ImageEmptyIndex = 1;
 
-			LogFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\Plugins\\";
-			LogFilePath = LogFilePath + PluginName + "\\" + LogFile;
+			LogFilePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Centrafuse/plugins/";
+			LogFilePath = LogFilePath + PluginName + "/" + LogFile;
 
 			igo8_bp_show = false;
 			igo8_rp_show = false;
@@ -141,13 +141,15 @@ namespace HelloWorld
 			this.CF_pluginIsGUI = true;
 			this.CF_pluginHasSettings = true;
 			this.CF_pluginHasBasicSettings = true;
+			this.MouseUp += new MouseEventHandler(HelloWorld_MouseUp);
+			this.KeyDown += new KeyEventHandler(HelloWorld_KeyDown);
 
 			AddConfigXml();
 		}
 
 		private string ConfigFilePath
 		{
-			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\" + PluginPath + ConfigurationFile; }
+			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Centrafuse/" + PluginPath + ConfigurationFile; }
 		}
 
 		/// <summary>
@@ -227,6 +229,10 @@ namespace HelloWorld
 				LoadSettings();
 				igo8_init();
 				WriteLog("CF_pluginInit");
+				if (pluginConfig.readPluginField("/APPCONFIG/_iGO8_EXE_ONSTATRTUP").ToUpper() == "TRUE")
+				{
+					igo8_start();
+				}
 			}
 			catch (Exception ex)
 			{
@@ -241,8 +247,9 @@ namespace HelloWorld
 			{
 				base.CF_clearControls();
 				string skinPath = PluginPathSkins + currentSkin;
-				base.CF_initSkin(skinPath + "\\skin.xml");
-				base.CF_loadImages(skinPath + "\\HelloWorld_off.png", skinPath + "\\HelloWorld_down.png");
+				base.CF_initSkin(skinPath + "/skin.xml");
+				base.CF_loadImages(skinPath + "/HelloWorld_off.png", skinPath + "/HelloWorld_down.png");
+				base.CF_createButton("BTN1", TranslateText("BTN1"), new MouseEventHandler(BTN1_Click));
 				ScalePlugin();
 			}
 			catch (Exception ex)
@@ -467,7 +474,7 @@ namespace HelloWorld
 			try
 			{
 				string configPath = ConfigFilePath;
-				string pluginDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\Plugins\\" + PluginName;
+				string pluginDataPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/Centrafuse/plugins/" + PluginName;
 				if (!Directory.Exists(pluginDataPath))
 				{
 					Directory.CreateDirectory(pluginDataPath);
@@ -507,6 +514,7 @@ namespace HelloWorld
 						"    <APPLANG>English</APPLANG>\r\n" +
 						"    <LOGEVENTS>False</LOGEVENTS>\r\n" +
 						"    <_iGO8_EXE_PATH> </_iGO8_EXE_PATH>\r\n" +
+						"    <_iGO8_EXE_ONSTATRTUP>False</_iGO8_EXE_ONSTATRTUP>\r\n" +
 						"    <_iGO8_WND_NAME> </_iGO8_WND_NAME>\r\n" +
 						"    <_iGO8_FULLSCREEN>True</_iGO8_FULLSCREEN>\r\n" +
 						"    <_iGO8_BUTTON_X>0</_iGO8_BUTTON_X>\r\n" +
@@ -562,7 +570,7 @@ namespace HelloWorld
 				igo8_rp_show = Convert.ToBoolean(pluginConfig.readPluginField("APPCONFIG/_iGO8_RP_SHOW"));
 				igo8_bp_show = Convert.ToBoolean(pluginConfig.readPluginField("APPCONFIG/_iGO8_BP_SHOW"));
 
-				string skinFile = PluginPathSkins + currentSkin + "\\skin.xml";
+				string skinFile = PluginPathSkins + currentSkin + "/skin.xml";
 				igo8_skin_sf_x = pluginSkinReader.skinWidthRatio;
 				igo8_skin_sf_y = pluginSkinReader.skinHeightRatio;
 
@@ -713,8 +721,8 @@ namespace HelloWorld
 		/// </summary>
 		private void igo8_init()
 		{
-			string iconPath = "Skins\\" + currentSkin + "\\icons\\";
-			string skinPath = PluginPathSkins + currentSkin + "\\";
+			string iconPath = "Skins/" + currentSkin + "/icons/";
+			string skinPath = PluginPathSkins + currentSkin + "/";
 
 			igo8_buttons = new c_igo8_button[8];
 			for (int i = 0; i < 8; i++)
@@ -760,11 +768,11 @@ namespace HelloWorld
 			igo8_button_y = Convert.ToInt32(pluginConfig.readPluginField("APPCONFIG/_iGO8_BUTTON_Y"));
 
 			string currentSkinPath = PluginPathSkins + currentSkin;
-			igo8_bitmap = new Bitmap(skinPath + "\\button_1_trs.png");
+			igo8_bitmap = new Bitmap(skinPath + "/button_1_trs.png");
 			igo8_button_dx = igo8_bitmap.Width;
 			igo8_button_dy = igo8_bitmap.Height;
-			igo8_lp_bitmap = new Bitmap(currentSkinPath + "\\l_panel.png");
-			igo8_rp_bitmap = new Bitmap(currentSkinPath + "\\r_panel.png");
+			igo8_lp_bitmap = new Bitmap(currentSkinPath + "/l_panel.png");
+			igo8_rp_bitmap = new Bitmap(currentSkinPath + "/r_panel.png");
 
 			// Variant 0 (ActionNone) has no icon file, so its bitmap stays null and it has no hit
 			// area.

@@ -69,11 +69,11 @@ namespace HelloWorld
                 string sSkin = pluginConfig.readPluginField("/APPCONFIG/SKIN");
                 currentSkin = sSkin;
                 // Falls back to the Aura skin when the configured skin folder does not exist.
-                if (!Directory.Exists("plugins/HelloWorld/skins/" + sSkin))
+                if (!Directory.Exists("plugins/HelloWorld/Skins/" + sSkin))
                     currentSkin = "Aura";
 
                 // load language
-                this.CF_loadLang("plugins/HelloWorld/languages/" + pluginConfig.readPluginField("/APPCONFIG/APPLANG") + ".xml");
+                this.CF_loadLang("plugins/HelloWorld/Languages/" + pluginConfig.readPluginField("/APPCONFIG/APPLANG") + ".xml");
 
                 // moved here for passing the list to CF_localSkincontrolsetup
                 list = new skinListbox();
@@ -115,14 +115,14 @@ namespace HelloWorld
                 catch (Exception) { pluginDisplay = 1; }
 
 
-                this.CF_initSkin("plugins/HelloWorld/skins/" + currentSkin + "/skin.xml");
+                this.CF_initSkin("plugins/HelloWorld/Skins/" + currentSkin + "/skin.xml");
 
 
                 // CREATE CONTROLS
                 this.CF_createListView("LSTMAIN", list);
 
                 // create plugin image images
-                CF_loadImages("plugins/HelloWorld/skins/" + currentSkin + "/SimpleListDlg_off.png", "plugins/HelloWorld/skins/" + currentSkin + "/SimpleListDlg_down.png");
+                CF_loadImages("plugins/HelloWorld/Skins/" + currentSkin + "/SimpleListDlg_off.png", "plugins/HelloWorld/Skins/" + currentSkin + "/SimpleListDlg_down.png");
 
                 // create label
                 this.CF_createLabel("LBLTITLE");

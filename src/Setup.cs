@@ -40,8 +40,8 @@ namespace HelloWorld
         public Setup()
         {
             //*Abstract* These are all required variables to use the abstract setup class
-            PluginPath = "plugins" + @"\" + "HelloWorld" + @"\";
-            PluginPathLanguages = PluginPath + "Languages" + @"\";
+            PluginPath = "plugins" + "/" + "HelloWorld" + "/";
+            PluginPathLanguages = PluginPath + "Languages" + "/";
             ConfigurationFile = "config.xml";
             ConfigSection = "/APPCONFIG/";
             LanguageSection = "/APPLANG/SETUP/";
@@ -61,7 +61,7 @@ namespace HelloWorld
             // The per-user config lives under
             // LocalApplicationData\Centrafuse\plugins\HelloWorld\config.xml; the same path is
             // rebuilt on save, so both must change together.
-            configfilepath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + "Centrafuse\\" + PluginPath + ConfigurationFile;
+            configfilepath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/" + "Centrafuse/" + PluginPath + ConfigurationFile;
 
 
             // The base class loads the config first so pluginConfig can supply the language code
@@ -515,7 +515,7 @@ namespace HelloWorld
                 if(CF_systemDisplayDialog(CF_Dialogs.ResultsNoList,LanguageReader.getText("APPLANG/SETUP/OVERWRITETEXT"),null, null, out title, out result, out obj, null, true, true, true, true, false, false, 1)==DialogResult.OK)
                 {
                     // Writes to the same path the constructor loaded from.
-                    configxml.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\" + "Centrafuse\\" + PluginPath + ConfigurationFile);
+                    configxml.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/" + "Centrafuse/" + PluginPath + ConfigurationFile);
                     // The language file name is taken from the in-memory config, so it follows
                     // whatever APPLANG value that document currently holds.
                     languagexml.Save(PluginPathLanguages + configxml.SelectSingleNode("/APPCONFIG/APPLANG").InnerText + ".xml");
@@ -669,7 +669,7 @@ namespace HelloWorld
             {
                 // Each picker gets the list built in the constructor, so its entries and indices
                 // match GetButtonByIndex.
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 // MainForm must be assigned before CF_pluginInit so the dialog can attach to the
                 // host window.
@@ -698,7 +698,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 
@@ -721,7 +721,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 
@@ -746,7 +746,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 
@@ -769,7 +769,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 
@@ -792,7 +792,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 
@@ -815,7 +815,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 
@@ -838,7 +838,7 @@ namespace HelloWorld
         {
             try
             {
-                HelloWorld.ListDlg listDlg = new ListDlg(igo8_btn_list);
+                ListDlg listDlg = new ListDlg(igo8_btn_list);
                 listDlg.MainForm = MainForm;
                 listDlg.CF_pluginInit();
 

@@ -63,7 +63,7 @@ namespace HelloWorld
                 VisibleChanged += new EventHandler(favorites_VisibleChanged);
 
                 // Load configuration xml values
-                this.CF_loadConfig(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Centrafuse\\Plugins\\SimpleList\\config.xml");
+                this.CF_loadConfig(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "/Centrafuse/plugins/HelloWorld/config.xml");
 
                 // load skin
                 string sSkin = pluginConfig.readPluginField("/APPCONFIG/SKIN");

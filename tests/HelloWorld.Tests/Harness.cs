@@ -109,6 +109,8 @@ namespace HelloWorld.Tests
 		/// matches, then acts on it. The next step is armed before acting, since acting may open
 		/// the next modal form.
 		/// </summary>
+		private static List<System.Windows.Forms.Timer> scripts = new List<System.Windows.Forms.Timer>();
+
 		public static void Script(params object[] steps)
 		{
 			Queue<object> queue = new Queue<object>(steps);
@@ -125,6 +127,7 @@ namespace HelloWorld.Tests
 			Action<Form> act = (Action<Form>)queue.Dequeue();
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 50;
+			scripts.Add(timer);
 			timer.Tick += delegate
 			{
 				Form top = null;
@@ -187,6 +190,9 @@ namespace HelloWorld.Tests
 			{
 				((Thread)Field(Plugin, "oThread")).Abort();
 			}
+			// A script left over from a failed test must not act on the next one.
+			scripts.ForEach(timer => timer.Stop());
+			scripts.Clear();
 			Main.Dispose();
 			File.WriteAllText(HostFile, hostSettings);
 			Console.SetOut(stdout);

@@ -10,6 +10,9 @@ namespace NavProgram
 		{
 			Form window = new Form();
 			window.Text = "Navigation";
+			// Beside the host's 1024x768 window rather than over it.
+			window.StartPosition = FormStartPosition.Manual;
+			window.SetBounds(1060, 0, 200, 150);
 			Application.Run(window);
 		}
 	}

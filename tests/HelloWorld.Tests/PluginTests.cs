@@ -19,7 +19,10 @@ namespace HelloWorld.Tests
 				Assert.Equal("Hello", button.Text);
 				Assert.Equal(448, button.Left);
 
+				host.Main.Show();
 				plugin.CF_pluginShow();
+				((Button)button).PerformClick();
+				Assert.Equal("CF_systemCommand 11", host.Output.ToString().Trim());
 				Assert.Equal(new System.Drawing.Rectangle(0, 0, 1024, 768), plugin.Bounds);
 				// The default executable path, one space, is tried and its failure logged.
 				Assert.Contains("Win32Exception", host.Errors.ToString());

@@ -186,9 +186,12 @@ namespace HelloWorld.Tests
 
 		public void Dispose()
 		{
-			if (Plugin != null && Field(Plugin, "oThread") != null)
+			Thread drawing = Plugin == null ? null : (Thread)Field(Plugin, "oThread");
+			if (drawing != null && drawing.IsAlive)
 			{
-				((Thread)Field(Plugin, "oThread")).Abort();
+				// Stopped before its window goes.
+				drawing.Abort();
+				drawing.Join(2000);
 			}
 			// A script left over from a failed test must not act on the next one.
 			scripts.ForEach(timer => timer.Stop());

@@ -64,7 +64,9 @@ namespace HelloWorld.Tests
 				plugin.CF_pluginClose();
 				Assert.True(drawing.Join(2000));
 				Assert.Equal("160", host.Get("_iGO8_BUTTON_Y"));
+				// The exit handler must be done before the next test takes the console and the config.
 				program.Kill();
+				Assert.True(host.WaitFor("CF_systemCommand 1"));
 			}
 		}
 

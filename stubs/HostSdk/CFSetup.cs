@@ -54,7 +54,7 @@ namespace centrafuse.Plugins
 			readConfig();
 			for (int i = 0; i < 8; i++)
 			{
-				slots[i].Text = ButtonText[i] + Environment.NewLine + ButtonValue[i];
+				showSlot(i);
 				slots[i].Enabled = ButtonHandler[i] != null;
 			}
 		}
@@ -75,6 +75,11 @@ namespace centrafuse.Plugins
 				ButtonValue[slot] = value.ToString();
 			}
 			ButtonHandler[slot](ref value);
+			showSlot(slot);
+		}
+
+		private void showSlot(int slot)
+		{
 			slots[slot].Text = ButtonText[slot] + Environment.NewLine + ButtonValue[slot];
 		}
 

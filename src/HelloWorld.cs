@@ -88,6 +88,8 @@ namespace HelloWorld
 		private int igo8_button_y;
 		private int igo8_button_dx;
 		private int igo8_button_dy;
+		private int igo8_press_x;
+		private int igo8_press_y;
 		private bool igo8_button_pressed;
 		private bool igo8_button_ignore;
 		private int igo8_debug_ctr;
@@ -265,7 +267,11 @@ namespace HelloWorld
 		public override void CF_pluginClose()
 		{
 			WriteLog("CF_pluginClose");
-			oThread.Abort();
+			// The thread exists only once the plugin has been shown.
+			if (oThread != null)
+			{
+				oThread.Abort();
+			}
 			igo8_save_settings();
 			this.Dispose();
 		}
@@ -324,7 +330,7 @@ namespace HelloWorld
 				{
 					LoadSettings();
 				}
-				setup.Close();
+				setup.Dispose();
 				setup = null;
 			}
 			catch (Exception ex)
@@ -388,9 +394,10 @@ namespace HelloWorld
 				case WM_MOUSEMOVE:
 					if (wasPressed)
 					{
-						// A move of more than 2 pixels turns the press into a drag, so the
-						// following release neither opens the main menu nor toggles the panels.
-						if (Math.Abs(igo8_button_x - x) > 2 || Math.Abs(igo8_button_y - y) > 2)
+						// A move of more than 2 pixels from the press point turns the press into a
+						// drag, so the following release neither opens the main menu nor toggles
+						// the panels.
+						if (Math.Abs(igo8_press_x - x) > 2 || Math.Abs(igo8_press_y - y) > 2)
 						{
 							igo8_button_ignore = true;
 						}
@@ -415,8 +422,10 @@ namespace HelloWorld
 
 				case WM_LBUTTONDOWN:
 					// The press time is stored so the release can tell a short press from a long
-					// one.
+					// one, and the press point so a move can tell a drag.
 					igo8_btn_down_time = DateTime.Now;
+					igo8_press_x = x;
+					igo8_press_y = y;
 					igo8_button_pressed = true;
 					igo8_button_ignore = false;
 					return 0;
@@ -869,6 +878,10 @@ namespace HelloWorld
 			{
 				g.Dispose();
 			}
+			// Cleared so the next start's igo8_prepare_bb does not touch the disposed objects.
+			bb = null;
+			g = null;
+			igo8_bb_bitmap = null;
 			base.CF_systemCommand(ActionMainMenu);
 		}
 

@@ -50,6 +50,16 @@ namespace HelloWorld.Tests
 				Assert.Equal("260", host.Get("_iGO8_BUTTON_X"));
 				Assert.Equal(System.IntPtr.Zero, Harness.Field(typeof(Module1), "hook"));
 				Assert.True(((Thread)Harness.Field(plugin, "oThread")).Join(2000));
+				// Nothing disposed is kept for the next start's igo8_prepare_bb.
+				Assert.Null(Harness.Field(plugin, "bb"));
+
+				// The next show starts it again, and the new thread builds a new back buffer.
+				host.Output.GetStringBuilder().Clear();
+				plugin.CF_pluginShow();
+				Thread.Sleep(500);
+				Assert.True(((Thread)Harness.Field(plugin, "oThread")).IsAlive, host.Errors.ToString());
+				((Process)Harness.Field(plugin, "MyProc")).Kill();
+				Assert.True(host.WaitFor("CF_systemCommand 1"));
 			}
 		}
 
@@ -67,6 +77,13 @@ namespace HelloWorld.Tests
 				// The exit handler must be done before the next test takes the console and the config.
 				program.Kill();
 				Assert.True(host.WaitFor("CF_systemCommand 1"));
+			}
+			using (Harness host = new Harness())
+			{
+				// Closed before it was ever shown.
+				HelloWorld plugin = host.Start();
+				plugin.CF_pluginClose();
+				Assert.True(plugin.IsDisposed);
 			}
 		}
 
@@ -109,7 +126,9 @@ namespace HelloWorld.Tests
 			{
 				host.Start().CF_pluginShow();
 				Assert.Equal(0, Mouse(Down, 40, 40));
-				Assert.Equal(0, Mouse(Up, 40, 40));
+				// A slip of two pixels is no drag.
+				Assert.Equal(0, Mouse(Move, 42, 38));
+				Assert.Equal(0, Mouse(Up, 42, 38));
 				Assert.Equal(new[] { "CF_systemCommand 105", "CF_systemCommand 1" }, Commands(host));
 			}
 		}

@@ -149,12 +149,12 @@ namespace HelloWorld
 
                             ButtonHandler[setButton] = new SettingsClickHandler(Set_iGO8_exe_path);
                             ButtonText[setButton] = pluginLang.readPluginField("/APPLANG/SETUP/_iGO8_EXE");
-                            ButtonValue[setButton] = configxml.SelectSingleNode("/APPCONFIG/_iGO8_EXE_PATH").InnerText;
+                            ButtonValue[setButton] = readConfigValue("/APPCONFIG/_iGO8_EXE_PATH");
                             setButton++;
 
                             ButtonHandler[setButton] = new SettingsClickHandler(SetIgo8WindowName);
                             ButtonText[setButton] = pluginLang.readPluginField("/APPLANG/SETUP/_iGO8_WND_TXT");
-                            ButtonValue[setButton] = configxml.SelectSingleNode("/APPCONFIG/_iGO8_WND_NAME").InnerText;
+                            ButtonValue[setButton] = readConfigValue("/APPCONFIG/_iGO8_WND_NAME");
                             setButton++;
 
                             // Empty slots clear whatever the previous page left in that position,
@@ -194,12 +194,12 @@ namespace HelloWorld
                         {
                             ButtonHandler[setButton] = new SettingsClickHandler(Set_iGO8_exe_path);
                             ButtonText[setButton] = pluginLang.readPluginField("/APPLANG/SETUP/_iGO8_EXE");
-                            ButtonValue[setButton] = configxml.SelectSingleNode("/APPCONFIG/_iGO8_EXE_PATH").InnerText;
+                            ButtonValue[setButton] = readConfigValue("/APPCONFIG/_iGO8_EXE_PATH");
                             setButton++;
 
                             ButtonHandler[setButton] = new SettingsClickHandler(SetIgo8WindowName);
                             ButtonText[setButton] = pluginLang.readPluginField("/APPLANG/SETUP/_iGO8_WND_TXT");
-                            ButtonValue[setButton] = configxml.SelectSingleNode("/APPCONFIG/_iGO8_WND_NAME").InnerText;
+                            ButtonValue[setButton] = readConfigValue("/APPCONFIG/_iGO8_WND_NAME");
                             setButton++;
 
                             ButtonHandler[setButton] = null;
@@ -417,7 +417,7 @@ namespace HelloWorld
                     // Case 3 is only reachable when totalpages is 4, which the constructor sets
                     // only when advanced settings are shown; without them nothing fills this page.
                     case 3:
-                        CF_updateText("TITLE", pluginLang.readPluginField("/APPLANG/SETUP/_iGO8_RP_SETUP_HEADER_TXT"));
+                        CF_updateText("TITLE", pluginLang.readPluginField("/APPLANG/SETUP/TITLE"));
                         if (CF_showAdvancedSettings)
                         {
                             ButtonHandler[setButton] = null;
@@ -575,10 +575,13 @@ namespace HelloWorld
                     false,
                     false,
                     1);
-                // Unlike the window name handler, the dialog result is not checked, so the stored
-                // path becomes whatever result holds after the dialog closes.
-                configxml.SelectSingleNode("APPCONFIG/_iGO8_EXE_PATH").InnerText = HttpUtility.HtmlEncode(result);
-                ButtonValue[(int)value] = result;
+                // As with the window name, only a confirmed choice replaces the stored path;
+                // cancelling keeps the old one.
+                if (dialogResult == DialogResult.OK)
+                {
+                    configxml.SelectSingleNode("APPCONFIG/_iGO8_EXE_PATH").InnerText = HttpUtility.HtmlEncode(result);
+                    ButtonValue[(int)value] = result;
+                }
             }
             catch (Exception e)
             {
@@ -683,9 +686,9 @@ namespace HelloWorld
                     int index = listDlg.resultIndex;
                     updateConfig("/APPCONFIG/_iGO8_LP_BTN1", index.ToString());
                 }
-                // Close runs whatever the result, but an exception from ShowDialog skips it and
+                // Dispose runs whatever the result, but an exception from ShowDialog skips it and
                 // goes to the log.
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {
@@ -709,7 +712,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_LP_BTN2", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {
@@ -732,7 +735,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_LP_BTN3", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
 
                 
             }
@@ -757,7 +760,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_LP_BTN4", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {
@@ -780,7 +783,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_RP_BTN1", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {
@@ -803,7 +806,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_RP_BTN2", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {
@@ -826,7 +829,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_RP_BTN3", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {
@@ -849,7 +852,7 @@ namespace HelloWorld
                     updateConfig("/APPCONFIG/_iGO8_RP_BTN4", index.ToString());
                 }
 
-                listDlg.Close();
+                listDlg.Dispose();
             }
             catch (Exception e)
             {

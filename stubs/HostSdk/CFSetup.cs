@@ -42,6 +42,8 @@ namespace centrafuse.Plugins
 			{
 				int slot = i;
 				slots[i] = addButton("SLOT" + (i + 1), 10 + i / 4 * 315, 50 + i % 4 * 75, 305, 65, delegate { press(slot); });
+				// A value is shown as it is: an & in it is no mnemonic.
+				slots[i].UseMnemonic = false;
 			}
 			addButton("PAGEBACK", 10, 360, 100, 50, delegate { turn(-1); }).Text = "<";
 			addButton("PAGEFORWARD", 120, 360, 100, 50, delegate { turn(1); }).Text = ">";

@@ -129,7 +129,7 @@ namespace centrafuse.Plugins
 
 		/// <summary>
 		/// A small modal dialog: the message, a text box prefilled with value for the dialogs that
-		/// take text, OK and Cancel. result is the text on OK and value otherwise.
+		/// take text, OK and Cancel. result is the text on OK and null otherwise.
 		/// </summary>
 		public DialogResult CF_systemDisplayDialog(CF_Dialogs dialog, string text, string value, string param, out string result, out string button, out object data, object param2, bool b1, bool b2, bool b3, bool b4, bool b5, bool b6, int n)
 		{
@@ -162,7 +162,7 @@ namespace centrafuse.Plugins
 				form.AcceptButton = ok;
 				form.CancelButton = cancel;
 				DialogResult answer = form.ShowDialog();
-				result = answer == DialogResult.OK ? box.Text : value;
+				result = answer == DialogResult.OK ? box.Text : null;
 				button = answer.ToString();
 				data = null;
 				return answer;

@@ -34,6 +34,8 @@ namespace HelloWorld.Tests
 				Harness.Script(
 					IsSetup, Harness.Pressing("SLOT1"),
 					Harness.Named("FileBrowser"), Harness.Type("/opt/nav/nav.exe"),
+					IsSetup, Harness.Pressing("SLOT1"),
+					Harness.Named("FileBrowser"), Harness.Pressing("CANCEL"),
 					IsSetup, Harness.Pressing("SLOT2"),
 					Harness.Named("Keyboard"), Harness.Type("Map & Co"),
 					IsSetup, Harness.Pressing("SLOT2"),
@@ -162,7 +164,7 @@ namespace HelloWorld.Tests
 				host.Start();
 				Assert.Equal("Right panel buttons|Right button 1/None|/|/", LastPage(host, "False"));
 				host.Set("LOGEVENTS", "&lt;on&gt;");
-				Assert.Equal("Right panel buttons|/|Log events/<on>|Start with the host/False", LastPage(host, "True"));
+				Assert.Equal("Navigation settings|/|Log events/<on>|Start with the host/False", LastPage(host, "True"));
 			}
 		}
 

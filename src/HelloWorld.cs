@@ -267,7 +267,7 @@ namespace HelloWorld
 		public override void CF_pluginClose()
 		{
 			WriteLog("CF_pluginClose");
-			// The thread exists only once the plugin has been shown.
+			// The thread exists only once igo8_start has run (first show, or init with start-up on).
 			if (oThread != null)
 			{
 				oThread.Abort();

@@ -41,7 +41,7 @@ namespace HelloWorld
 		private const CF_Actions ActionNone = (CF_Actions)999;
 
 		public static string LogFilePath;
-		public static my_delegate mouse_hooc_delegate;
+		public static my_delegate mouse_hook_delegate;
 		public static my_delegate_thread igo8_thread_delegate;
 		private static double c_igo8_presstime = 1000d;
 		private static int c_igo8_bp_height = 85;
@@ -124,7 +124,7 @@ namespace HelloWorld
 			g = null;
 			igo8_prepare_bb_fl = false;
 			igo8_thread_delegate = new my_delegate_thread(igo8_thread);
-			mouse_hooc_delegate = new my_delegate(igo8_mouse_handler);
+			mouse_hook_delegate = new my_delegate(igo8_mouse_handler);
 			igo8_start_fl = false;
 			igo8_config_ok = false;
 			igo8_dy = 0;
@@ -288,7 +288,7 @@ namespace HelloWorld
 			if (!igo8_lp_show && !igo8_rp_show && !igo8_bp_show)
 			{
 				igo8_bp_show = true;
-				igo8_togle_fullscreen(true);
+				igo8_toggle_fullscreen(true);
 			}
 			else
 			{
@@ -362,7 +362,7 @@ namespace HelloWorld
 		}
 
 		/// <summary>
-		/// Hook callback for mouse messages routed through mouse_hooc_delegate. Returning 0 means
+		/// Hook callback for mouse messages routed through mouse_hook_delegate. Returning 0 means
 		/// the message was consumed by the floating button; 1 lets it pass on. Outside fullscreen
 		/// the button is not active, so every message passes.
 		/// </summary>
@@ -443,7 +443,7 @@ namespace HelloWorld
 						igo8_button_ignore = false;
 						if (pressDuration.TotalMilliseconds > c_igo8_presstime)
 						{
-							igo8_togle_fullscreen(false);
+							igo8_toggle_fullscreen(false);
 						}
 						else
 						{
@@ -909,7 +909,7 @@ namespace HelloWorld
 		/// Saving happens before ScalePlugin, which rereads the fullscreen flag from the config.
 		/// Reversing the order would restore the old value.
 		/// </summary>
-		private void igo8_togle_fullscreen(bool fs)
+		private void igo8_toggle_fullscreen(bool fs)
 		{
 			igo8_fullscreen = fs;
 			igo8_save_settings();

@@ -5,7 +5,7 @@ namespace HelloWorld
 {
 	/// <summary>
 	/// The low-level mouse hook. A message inside the app area goes first to the floating button
-	/// (HelloWorld.mouse_hooc_delegate); one that the button does not take goes on to the
+	/// (HelloWorld.mouse_hook_delegate); one that the button does not take goes on to the
 	/// navigation window, with the point mapped from the app area to that window's own pixels.
 	/// </summary>
 	public static class Module1
@@ -61,7 +61,7 @@ namespace HelloWorld
 				if (pt.x >= mouse_rect.left && pt.x < mouse_rect.right && pt.y >= mouse_rect.top && pt.y < mouse_rect.bottom)
 				{
 					int msg = wParam.ToInt32();
-					if (HelloWorld.mouse_hooc_delegate(msg, pt.x, pt.y) == 0)
+					if (HelloWorld.mouse_hook_delegate(msg, pt.x, pt.y) == 0)
 					{
 						return (IntPtr)1;
 					}

@@ -13,7 +13,7 @@ namespace HelloWorld.Tests
 
 		private static int Mouse(int msg, int x, int y)
 		{
-			return HelloWorld.mouse_hooc_delegate(msg, x, y);
+			return HelloWorld.mouse_hook_delegate(msg, x, y);
 		}
 
 		private static void Click(HelloWorld plugin, int x, int y)

@@ -14,7 +14,7 @@ namespace HelloWorld
 		/// </summary>
 		private void igo8_start()
 		{
-			oThread = new Thread(new ThreadStart(igo8_thread_delegate));
+			oThread = new Thread(igo8_thread_delegate);
 			if (!igo8_config_ok)
 			{
 				return;

@@ -41,8 +41,8 @@ namespace HelloWorld
 		private const CF_Actions ActionNone = (CF_Actions)999;
 
 		public static string LogFilePath;
-		public static my_delegate mouse_hook_delegate;
-		public static my_delegate_thread igo8_thread_delegate;
+		public static mouse_handler_delegate mouse_hook_delegate;
+		public static ThreadStart igo8_thread_delegate;
 		private static double c_igo8_presstime = 1000d;
 		private static int c_igo8_bp_height = 85;
 
@@ -123,8 +123,8 @@ namespace HelloWorld
 			bb = null;
 			g = null;
 			igo8_prepare_bb_fl = false;
-			igo8_thread_delegate = new my_delegate_thread(igo8_thread);
-			mouse_hook_delegate = new my_delegate(igo8_mouse_handler);
+			igo8_thread_delegate = new ThreadStart(igo8_thread);
+			mouse_hook_delegate = new mouse_handler_delegate(igo8_mouse_handler);
 			igo8_start_fl = false;
 			igo8_config_ok = false;
 			igo8_dy = 0;
@@ -916,8 +916,6 @@ namespace HelloWorld
 			ScalePlugin();
 		}
 
-		public delegate int my_delegate(int p0, int p1, int p2);
-
-		public delegate void my_delegate_thread();
+		public delegate int mouse_handler_delegate(int msg, int x, int y);
 	}
 }

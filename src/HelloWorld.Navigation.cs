@@ -21,11 +21,11 @@ namespace HelloWorld
 			}
 			try
 			{
-				MyProc = new Process();
-				MyProc.StartInfo.FileName = igo8_exe_path;
-				MyProc.EnableRaisingEvents = true;
-				MyProc.Exited += new EventHandler(igo8_exited);
-				MyProc.Start();
+				igo8_process = new Process();
+				igo8_process.StartInfo.FileName = igo8_exe_path;
+				igo8_process.EnableRaisingEvents = true;
+				igo8_process.Exited += new EventHandler(igo8_exited);
+				igo8_process.Start();
 
 				window = IntPtr.Zero;
 				for (int i = 0; i < 100 && window == IntPtr.Zero; i++)
@@ -43,7 +43,7 @@ namespace HelloWorld
 				ScalePlugin();
 
 				_Handle = this.Handle;
-				Module1.install_hooks(_Handle, window);
+				MouseHook.install_hooks(_Handle, window);
 				oThread.Start();
 				igo8_start_fl = true;
 			}

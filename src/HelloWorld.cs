@@ -93,7 +93,7 @@ namespace HelloWorld
 		private bool igo8_button_pressed;
 		private bool igo8_button_ignore;
 		private int igo8_debug_ctr;
-		private Process MyProc;
+		private Process igo8_process;
 		private DateTime igo8_btn_down_time;
 		private DateTime igo8_btn_up_time;
 		private c_igo8_panel_button[] igo8_buttons_var;
@@ -864,7 +864,7 @@ namespace HelloWorld
 		{
 			igo8_start_fl = false;
 			igo8_save_settings();
-			Module1.uninstall_hooks();
+			MouseHook.uninstall_hooks();
 			oThread.Abort();
 			if (igo8_bb_bitmap != null)
 			{
@@ -901,8 +901,8 @@ namespace HelloWorld
 				igo8_scale_y = 1f;
 				igo8_scale_x = 1f;
 			}
-			Module1.set_mouse_scale(igo8_scale_x, igo8_scale_y);
-			Module1.set_mouse_rect(igo8_app_rect.left, igo8_app_rect.top, igo8_app_rect.right - igo8_app_rect.left, igo8_app_rect.bottom - igo8_app_rect.top);
+			MouseHook.set_mouse_scale(igo8_scale_x, igo8_scale_y);
+			MouseHook.set_mouse_rect(igo8_app_rect.left, igo8_app_rect.top, igo8_app_rect.right - igo8_app_rect.left, igo8_app_rect.bottom - igo8_app_rect.top);
 		}
 
 		/// <summary>

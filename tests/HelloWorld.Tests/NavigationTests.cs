@@ -30,7 +30,7 @@ namespace HelloWorld.Tests
 		{
 			HelloWorld plugin = host.Start("_iGO8_EXE_PATH", Path.Combine(Harness.Folder, "NavProgram.exe"), "_iGO8_WND_NAME", "Navigation");
 			plugin.CF_pluginShow();
-			Assert.False(((Process)Harness.Field(plugin, "MyProc")).HasExited);
+			Assert.False(((Process)Harness.Field(plugin, "igo8_process")).HasExited);
 			Assert.True(((Thread)Harness.Field(plugin, "oThread")).IsAlive, host.Errors.ToString());
 			// A drag moves the floating button, so a save shows in the config.
 			Mouse(Down, 10, 10);
@@ -45,10 +45,10 @@ namespace HelloWorld.Tests
 			using (Harness host = new Harness())
 			{
 				HelloWorld plugin = StartProgram(host);
-				((Process)Harness.Field(plugin, "MyProc")).Kill();
+				((Process)Harness.Field(plugin, "igo8_process")).Kill();
 				Assert.True(host.WaitFor("CF_systemCommand 1"));
 				Assert.Equal("260", host.Get("_iGO8_BUTTON_X"));
-				Assert.Equal(System.IntPtr.Zero, Harness.Field(typeof(Module1), "hook"));
+				Assert.Equal(System.IntPtr.Zero, Harness.Field(typeof(MouseHook), "hook"));
 				Assert.True(((Thread)Harness.Field(plugin, "oThread")).Join(2000));
 				// Nothing disposed is kept for the next start's igo8_prepare_bb.
 				Assert.Null(Harness.Field(plugin, "bb"));
@@ -58,7 +58,7 @@ namespace HelloWorld.Tests
 				plugin.CF_pluginShow();
 				Thread.Sleep(500);
 				Assert.True(((Thread)Harness.Field(plugin, "oThread")).IsAlive, host.Errors.ToString());
-				((Process)Harness.Field(plugin, "MyProc")).Kill();
+				((Process)Harness.Field(plugin, "igo8_process")).Kill();
 				Assert.True(host.WaitFor("CF_systemCommand 1"));
 			}
 		}
@@ -70,7 +70,7 @@ namespace HelloWorld.Tests
 			{
 				HelloWorld plugin = StartProgram(host);
 				Thread drawing = (Thread)Harness.Field(plugin, "oThread");
-				Process program = (Process)Harness.Field(plugin, "MyProc");
+				Process program = (Process)Harness.Field(plugin, "igo8_process");
 				plugin.CF_pluginClose();
 				Assert.True(drawing.Join(2000));
 				Assert.Equal("160", host.Get("_iGO8_BUTTON_Y"));
@@ -191,7 +191,7 @@ namespace HelloWorld.Tests
 			{
 				HelloWorld plugin = host.Start();
 				plugin.CF_pluginShow();
-				Assert.Equal(new Win32.RECT(0, 0, 1024, 768), Harness.Field(typeof(Module1), "mouse_rect"));
+				Assert.Equal(new Win32.RECT(0, 0, 1024, 768), Harness.Field(typeof(MouseHook), "mouse_rect"));
 				Assert.Equal(768, plugin.Height);
 			}
 			using (Harness host = new Harness())
@@ -199,14 +199,14 @@ namespace HelloWorld.Tests
 				HelloWorld plugin = host.Start("_iGO8_FULLSCREEN", "False");
 				plugin.CF_pluginShow();
 				// 100-pixel panels and the 85-pixel bottom panel, scaled by 1.28.
-				Assert.Equal(new Win32.RECT(128, 0, 896, 660), Harness.Field(typeof(Module1), "mouse_rect"));
+				Assert.Equal(new Win32.RECT(128, 0, 896, 660), Harness.Field(typeof(MouseHook), "mouse_rect"));
 				Assert.Equal(660, plugin.Height);
 			}
 			using (Harness host = new Harness())
 			{
 				HelloWorld plugin = host.Start("_iGO8_FULLSCREEN", "False", "_iGO8_RP_SHOW", "False", "_iGO8_BP_SHOW", "False", "_iGO8_LP_BTN1", "2");
 				plugin.CF_pluginShow();
-				Assert.Equal(new Win32.RECT(128, 0, 1024, 768), Harness.Field(typeof(Module1), "mouse_rect"));
+				Assert.Equal(new Win32.RECT(128, 0, 1024, 768), Harness.Field(typeof(MouseHook), "mouse_rect"));
 				// Without the bottom panel the buttons take the LB_WBP_ places: LB_WBP_1 is at y 30.
 				Assert.Equal(38, ((c_igo8_button[])Harness.Field(plugin, "igo8_buttons"))[0].pos.top);
 			}

@@ -8,7 +8,7 @@ namespace HelloWorld
 	/// (HelloWorld.mouse_hook_delegate); one that the button does not take goes on to the
 	/// navigation window, with the point mapped from the app area to that window's own pixels.
 	/// </summary>
-	public static class Module1
+	public static class MouseHook
 	{
 		private const int WH_MOUSE_LL = 14;
 		private const int WM_LBUTTONDOWN = 0x201;
@@ -42,7 +42,7 @@ namespace HelloWorld
 		{
 			owner = plugin;
 			target = window;
-			hook = Win32.SetWindowsHookEx(WH_MOUSE_LL, hook_proc, Marshal.GetHINSTANCE(typeof(Module1).Module), 0);
+			hook = Win32.SetWindowsHookEx(WH_MOUSE_LL, hook_proc, Marshal.GetHINSTANCE(typeof(MouseHook).Module), 0);
 		}
 
 		public static void uninstall_hooks()

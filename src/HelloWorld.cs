@@ -331,7 +331,6 @@ namespace HelloWorld
 					LoadSettings();
 				}
 				setup.Dispose();
-				setup = null;
 			}
 			catch (Exception ex)
 			{
@@ -776,12 +775,11 @@ namespace HelloWorld
 			igo8_button_x = Convert.ToInt32(pluginConfig.readPluginField("APPCONFIG/_iGO8_BUTTON_X"));
 			igo8_button_y = Convert.ToInt32(pluginConfig.readPluginField("APPCONFIG/_iGO8_BUTTON_Y"));
 
-			string currentSkinPath = PluginPathSkins + currentSkin;
-			igo8_bitmap = new Bitmap(skinPath + "/button_1_trs.png");
+			igo8_bitmap = new Bitmap(skinPath + "button_1_trs.png");
 			igo8_button_dx = igo8_bitmap.Width;
 			igo8_button_dy = igo8_bitmap.Height;
-			igo8_lp_bitmap = new Bitmap(currentSkinPath + "/l_panel.png");
-			igo8_rp_bitmap = new Bitmap(currentSkinPath + "/r_panel.png");
+			igo8_lp_bitmap = new Bitmap(skinPath + "l_panel.png");
+			igo8_rp_bitmap = new Bitmap(skinPath + "r_panel.png");
 
 			// Variant 0 (ActionNone) has no icon file, so its bitmap stays null and it has no hit
 			// area.
@@ -893,8 +891,8 @@ namespace HelloWorld
 		{
 			if (igo8_dx != 0 && igo8_dy != 0)
 			{
-				igo8_scale_x = (float)(igo8_app_rect.right - igo8_app_rect.left) / (float)igo8_dx;
-				igo8_scale_y = (float)(igo8_app_rect.bottom - igo8_app_rect.top) / (float)igo8_dy;
+				igo8_scale_x = (float)(igo8_app_rect.right - igo8_app_rect.left) / igo8_dx;
+				igo8_scale_y = (float)(igo8_app_rect.bottom - igo8_app_rect.top) / igo8_dy;
 			}
 			else
 			{

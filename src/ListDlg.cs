@@ -60,7 +60,7 @@ namespace HelloWorld
             try
             {
                 // register show/hide events
-                VisibleChanged += new EventHandler(favorites_VisibleChanged);
+                VisibleChanged += new EventHandler(ListDlg_VisibleChanged);
 
                 // Load configuration xml values
                 this.CF_loadConfig(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "/Centrafuse/plugins/HelloWorld/config.xml");
@@ -135,7 +135,7 @@ namespace HelloWorld
                 this.CF_createButton("BTNBACK", LanguageReader.getText("APPLANG/BUTTONS/BACK"), new MouseEventHandler(back_Click));
                 this.CF_createButton("BTNFORWARD", LanguageReader.getText("APPLANG/BUTTONS/FORWARD"), new MouseEventHandler(forward_Click));
                 this.CF_createButton("BTNDELETE", LanguageReader.getText("APPLANG/BUTTONS/REMOVE"), new MouseEventHandler(removeBtn_Click));
-                this.CF_createButton("BTNADD", LanguageReader.getText("APPLANG/BUTTONS/CREATE"), new MouseEventHandler(addshareBtn_Click));
+                this.CF_createButton("BTNADD", LanguageReader.getText("APPLANG/BUTTONS/CREATE"), new MouseEventHandler(addBtn_Click));
                 this.CF_createButton("BTNLOAD", LanguageReader.getText("APPLANG/BUTTONS/SAVE"), new MouseEventHandler(load_Click));
 
                 this.CF_createButton("BTNCLOSE", LanguageReader.getText("APPLANG/BUTTONS/CLOSE"), new MouseEventHandler(close_Click));
@@ -178,8 +178,8 @@ namespace HelloWorld
                 
                 for (int i = 0; i < arrValues.Length; i++)
                 {
-                    string sFileName = arrValues[i];
-                    this.list.Items.Add(new skinListboxItem(sFileName, sFileName));
+                    string sValue = arrValues[i];
+                    this.list.Items.Add(new skinListboxItem(sValue, sValue));
                 }
 
             }
@@ -191,7 +191,7 @@ namespace HelloWorld
 
         private void ShowOSK(string strval)
         {
-            // get new paths
+            // edit the entry strval, or add one when it is empty
             try
             {
                 string sShow = "";
@@ -283,7 +283,7 @@ namespace HelloWorld
             updateListCount();
         }
 
-        private void favorites_VisibleChanged(object sender, EventArgs e)
+        private void ListDlg_VisibleChanged(object sender, EventArgs e)
         {
             // Gives the list focus each time the dialog appears so key presses reach
             // list_ListKeyDown.
@@ -375,12 +375,12 @@ namespace HelloWorld
             }
         }
 
-        private void newshareBtn_Click(object sender, MouseEventArgs e)
+        private void newBtn_Click(object sender, MouseEventArgs e)
         {
             ShowOSK("");
         }
 
-        private void addshareBtn_Click(object sender, MouseEventArgs e)
+        private void addBtn_Click(object sender, MouseEventArgs e)
         {
             ShowOSK("");
         }

@@ -91,9 +91,6 @@ namespace HelloWorld
             int count = Convert.ToInt32(configxml.SelectSingleNode("/APPCONFIG/_iGO8_PANEL_VARIANT_N").InnerText);
             for (int i=1;i<=count; i++)
             {
-                // Initialize does not clear a string array, so calling it on every pass has no
-                // effect on the names already stored.
-                igo8_buttons_names_list.Initialize();
                 igo8_buttons_names_list[i-1] = pluginLang.readPluginField("/APPLANG/PANNEL_BUTONS/VAR" + i);
                 // Builds a comma separated list for ListDlg, for example three names A, B, C
                 // become "A,B,C"; a name that itself contains a comma would split into two entries
@@ -132,9 +129,7 @@ namespace HelloWorld
                 // text and value arrays share one index per slot.
                 setButton = SetupButton.One;
 
-                // The expression parses as currentpage - (1/1), because the comment sits inside
-                // the parentheses and 1 over nothing leaves just "currentpage-1"; currentpage
-                // starts at 1, so page 1 maps to case 0 and page 4 to case 3.
+                // currentpage starts at 1, so page 1 maps to case 0 and page 4 to case 3.
                 switch (currentpage-1/*<----We substracting one cause'll count this block of code as a total pages, and it's index 
                                             is from 1) */)
                 {
@@ -504,9 +499,7 @@ namespace HelloWorld
         {
             string title;
             string result;
-            title = null;
-            result = null;
-            object obj = null;
+            object obj;
 
             try
             {
@@ -548,12 +541,9 @@ namespace HelloWorld
         //Click handler
         private void Set_iGO8_exe_path(ref object value)
         {
-            object passer = null;
-
+            object passer;
             string result;
             string btnres;
-            btnres = null;
-            result = null;
 
             try
             {
@@ -603,12 +593,9 @@ namespace HelloWorld
 
         private void SetIgo8WindowName(ref object value)
         {
-            object passer = null;
-
+            object passer;
             string result;
             string btnres;
-            btnres = null;
-            result = null;
 
             try
             {
@@ -683,8 +670,7 @@ namespace HelloWorld
                     // The slot shows the chosen name while the config stores its index, so the two
                     // stay in step only through resultIndex.
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_LP_BTN1", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_LP_BTN1", listDlg.resultIndex.ToString());
                 }
                 // Dispose runs whatever the result, but an exception from ShowDialog skips it and
                 // goes to the log.
@@ -708,8 +694,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_LP_BTN2", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_LP_BTN2", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();
@@ -731,8 +716,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_LP_BTN3", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_LP_BTN3", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();
@@ -756,8 +740,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_LP_BTN4", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_LP_BTN4", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();
@@ -779,8 +762,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_RP_BTN1", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_RP_BTN1", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();
@@ -802,8 +784,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_RP_BTN2", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_RP_BTN2", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();
@@ -825,8 +806,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_RP_BTN3", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_RP_BTN3", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();
@@ -848,8 +828,7 @@ namespace HelloWorld
                 if (listDlg.ShowDialog() == DialogResult.OK)
                 {
                     ButtonValue[(int)value] = listDlg.resultData;
-                    int index = listDlg.resultIndex;
-                    updateConfig("/APPCONFIG/_iGO8_RP_BTN4", index.ToString());
+                    updateConfig("/APPCONFIG/_iGO8_RP_BTN4", listDlg.resultIndex.ToString());
                 }
 
                 listDlg.Dispose();

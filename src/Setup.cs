@@ -59,8 +59,8 @@ namespace HelloWorld
             buildControls();
 
             // The per-user config lives under
-            // LocalApplicationData\Centrafuse\plugins\HelloWorld\config.xml; the same path is
-            // rebuilt on save, so both must change together.
+            // LocalApplicationData/Centrafuse/plugins/HelloWorld/config.xml; it is loaded here and
+            // saved to on OK.
             configfilepath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/" + "Centrafuse/" + PluginPath + ConfigurationFile;
 
 
@@ -508,7 +508,7 @@ namespace HelloWorld
                 if(CF_systemDisplayDialog(CF_Dialogs.ResultsNoList,LanguageReader.getText("APPLANG/SETUP/OVERWRITETEXT"),null, null, out title, out result, out obj, null, true, true, true, true, false, false, 1)==DialogResult.OK)
                 {
                     // Writes to the same path the constructor loaded from.
-                    configxml.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/" + "Centrafuse/" + PluginPath + ConfigurationFile);
+                    configxml.Save(configfilepath);
                     // The language file name is taken from the in-memory config, so it follows
                     // whatever APPLANG value that document currently holds.
                     languagexml.Save(PluginPathLanguages + configxml.SelectSingleNode("/APPCONFIG/APPLANG").InnerText + ".xml");

@@ -271,6 +271,11 @@ namespace HelloWorld
 			if (oThread != null)
 			{
 				oThread.Abort();
+				// Abort only asks; the wait makes sure the worker has stopped drawing.
+				if (oThread.IsAlive)
+				{
+					oThread.Join();
+				}
 			}
 			igo8_save_settings();
 			this.Dispose();
@@ -864,6 +869,12 @@ namespace HelloWorld
 			igo8_save_settings();
 			MouseHook.uninstall_hooks();
 			oThread.Abort();
+			// Waited for, so the thread is not drawing with what is disposed next. An unstarted
+			// thread (the program exited during igo8_start) is not alive and needs no wait.
+			if (oThread.IsAlive)
+			{
+				oThread.Join();
+			}
 			if (igo8_bb_bitmap != null)
 			{
 				igo8_bb_bitmap.Dispose();
